@@ -377,9 +377,9 @@ namespace WpfUtils
             var doc = new XmlDocument();
             // The root must be appended to the document before the child groups are added under
             // it.
-            var root = (XmlElement)doc.AppendChild(doc.CreateElement("Settings"));
+            var root = doc.AppendChild(doc.CreateElement("Settings"));
             
-            var dBParent = (XmlElement)root.AppendChild(doc.CreateElement("SyraTix"));
+            var dBParent = root.AppendChild(doc.CreateElement("SyraTix"));
             // This is the inverse of Load: 0-based becomes 1-based, so 0 is written as "1".
             dBParent.AppendChild(doc.CreateElement("GBXMLImportPriority")).InnerText = (GBXMLImportPriority + 1).ToString();
             // Converts back to "." so the file reads the same whatever the culture was when it was
@@ -398,7 +398,7 @@ namespace WpfUtils
             dBParent.AppendChild(doc.CreateElement("MergeComponentBlocks")).InnerText = (MergeComponentBlocks) ? "True" : "False";
             dBParent.AppendChild(doc.CreateElement("MergeOpeningOption")).InnerText = (MergeOpeningOption + 1).ToString();
             
-            var revitParent = (XmlElement)root.AppendChild(doc.CreateElement("Revit"));
+            var revitParent = root.AppendChild(doc.CreateElement("Revit"));
             revitParent.AppendChild(doc.CreateElement("UseBuildingElements")).InnerText = (UseBuildingElements) ? "True" : "False";
 
             //fFinally save document to specified location
