@@ -13,7 +13,6 @@ namespace WpfUtils
     /// <summary>
     /// Interaction logic for SettingsDialog.xaml
     /// </summary>
-    ///     
     public partial class SettingsDialog : INotifyPropertyChanged
     {
         /// <summary>
@@ -401,7 +400,7 @@ namespace WpfUtils
             var revitParent = root.AppendChild(doc.CreateElement("Revit"));
             revitParent.AppendChild(doc.CreateElement("UseBuildingElements")).InnerText = (UseBuildingElements) ? "True" : "False";
 
-            //fFinally save document to specified location
+            // finally save document to specified location
             doc.Save(folder + @"\DBXMLSettings.xml");
 
         }
